@@ -77,6 +77,7 @@ public class FileMapItem
                 Debug.LogError("Has " + (raw.Length - res.Length) + " Spaces at Start");
             }
 
+            raw = res;
             res = raw.TrimEnd();
 
             if (res.Length != raw.Length)
