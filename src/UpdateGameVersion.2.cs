@@ -273,7 +273,7 @@ public class UpdateGameVersion : MonoBehaviour
                 {
                     continue;
                 }
-                string deleteFileFullPath = CommonUtil.ConstructLocalPersistentFileFullPath(toDelteFileList[i]);
+                string deleteFileFullPath = CommonUtil.ConstructLocalPersistentFileFullPath(toDelteFileList[i].Replace('\\','/'));
                 if (File.Exists(deleteFileFullPath))
                 {
                     File.Delete(deleteFileFullPath);

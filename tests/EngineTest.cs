@@ -8,7 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts on an empty scene, with a folder of its own and the console captured; what the
+/// Each test starts on an empty scene, with a folder of its own and the console (the engine's log) captured; what the
 /// code keeps in statics is put back afterwards.
 /// </summary>
 public class EngineTest : IDisposable
@@ -16,12 +16,15 @@ public class EngineTest : IDisposable
     protected string tempDir = Path.Combine(Path.GetTempPath(), "client-tests", Guid.NewGuid().ToString("N")) + "/";
     StringWriter log = new StringWriter();
     TextWriter consoleOut = Console.Out;
+    TextWriter consoleError = Console.Error;
 
     public EngineTest()
     {
         Directory.CreateDirectory(tempDir);
         Console.SetOut(log);
+        Console.SetError(log);
         FileMapping.SCreate();
+        BundleStaticDefines.resServerIP = "127.0.0.1";
     }
 
     protected string Log
@@ -29,9 +32,31 @@ public class EngineTest : IDisposable
         get { return log.ToString(); }
     }
 
-    protected static TextAsset Config(string fileName)
+    /// <summary>
+    /// Writes a file, with its folders, under the test's folder.
+    /// </summary>
+    protected void Put(string path, byte[] content)
     {
-        return new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "BundleConfigs", fileName)));
+        Directory.CreateDirectory(Path.GetDirectoryName(tempDir + path));
+        File.WriteAllBytes(tempDir + path, content);
+    }
+
+    protected void Put(string path, string text)
+    {
+        Put(path, Encoding.UTF8.GetBytes(text));
+    }
+
+    /// <summary>
+    /// A FileVersionPrint.xml of the given files, path then md5, each listed with half a megabyte.
+    /// </summary>
+    protected static string Print(string version, params string[] pathThenMd5)
+    {
+        StringBuilder print = new StringBuilder("<FileVersionPrint version=\"" + version + "\">");
+        for (int i = 0; i < pathThenMd5.Length; i += 2)
+        {
+            print.AppendFormat("<File path=\"{0}\" md5=\"{1}\" size=\"524288\" />", pathThenMd5[i], pathThenMd5[i + 1]);
+        }
+        return print.Append("</FileVersionPrint>").ToString();
     }
 
     /// <summary>
@@ -56,6 +81,7 @@ public class EngineTest : IDisposable
     public virtual void Dispose()
     {
         Console.SetOut(consoleOut);
+        Console.SetError(consoleError);
         Engine.Clear();
         Application.platform = default(RuntimePlatform);
         CommonUtil.usePersistentDataPath = false;

@@ -72,8 +72,8 @@ public class HelperTests : EngineTest
     public void GameConfigReadsTheShippedConfigs()
     {
         GameConfig config = new GameConfig();
-        config.LoadLoginUpdateConfig(Config("LoginUpdateConfig.xml"));
-        config.LoadOperatorChannelConfig(Config("OperatorChannelConfig.xml"));
+        config.LoadLoginUpdateConfig(EntryScene.Config("LoginUpdateConfig.xml"));
+        config.LoadOperatorChannelConfig(EntryScene.Config("OperatorChannelConfig.xml"));
 
         Assert.True(config.CanFileTypeUpdateAtLogin("Hall"));
         Assert.False(config.CanFileTypeUpdateAtLogin("BullCatch"));
