@@ -10,7 +10,7 @@ public class EntryLoaderManager : MonoBehaviour
     public UIUpdateProgress uiUpdateProgress;
     public TextAsset loginUpdateConfig;
     public TextAsset operatorChannelConfig;
-    [DllImport("ralnolor")]  
+    [DllImport("ralnolor", CharSet = CharSet.Unicode)]  
     private static extern char Decrypt(char a); 
     GameConfig gameConfig = new GameConfig();
 

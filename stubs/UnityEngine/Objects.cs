@@ -10,11 +10,6 @@ namespace UnityEngine
     {
         public string name = string.Empty;
 
-        static public void Destroy(Object obj)
-        {
-            Destroy(obj, 0f);
-        }
-
         /// <summary>
         /// Takes effect at the end of the first frame at least t seconds of the frame clock later.
         /// </summary>
