@@ -8,8 +8,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts on an empty scene, with a folder of its own and the console (the engine's log) captured; what the
-/// code keeps in statics is put back afterwards.
+/// Each test starts on an empty scene, with a folder of its own and the console (the engine's log)
+/// captured; what the code keeps in statics is put back afterwards.
 /// </summary>
 public class EngineTest : IDisposable
 {
@@ -84,6 +84,8 @@ public class EngineTest : IDisposable
         Console.SetError(consoleError);
         Engine.Clear();
         Application.platform = default(RuntimePlatform);
+        Application.dataPath = Application.persistentDataPath = null;
+        CommonUtil.persistentDataPath = CommonUtil.loadDataPath = string.Empty;
         CommonUtil.usePersistentDataPath = false;
         FileMapping.UseTinyFileMapping = false;
         LocalizationManager.curLanguage = LanguageType.E_LanguageType_CN;
