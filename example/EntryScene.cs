@@ -3,7 +3,8 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// The entry scene laid out as the inspector would: GameObject_Global, the login root, and the
+/// The entry scene laid out as the inspector would: GameObject_Global with DownloadRequestManager,
+/// which the hall's code uses after the loader object is destroyed, the login root, and the
 /// loader with its components and the two config TextAssets, activated once all is set.
 /// </summary>
 public static class EntryScene
@@ -15,7 +16,7 @@ public static class EntryScene
 
     public static EntryLoaderManager Build()
     {
-        new GameObject("GameObject_Global");
+        new GameObject("GameObject_Global").AddComponent<DownloadRequestManager>();
         GameObject loginRoot = new GameObject("LoginRoot");
         GameObject loader = new GameObject("EntryLoader");
         loader.SetActive(false);
@@ -33,7 +34,6 @@ public static class EntryScene
         progress.sliderCurFileProgress = loader.AddComponent<UISlider>();
         progress.sliderTotalFileProgress = loader.AddComponent<UISlider>();
         entry.uiUpdateProgress = progress;
-        loader.AddComponent<DownloadRequestManager>();
         loader.AddComponent<GuiTextDebug>();
         SecondSplash splash = loader.AddComponent<SecondSplash>();
         splash.operatorChannelConfig = operatorChannelConfig;

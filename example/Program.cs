@@ -45,7 +45,7 @@ public static class Program
 
     public static bool HallStarted()
     {
-        MonoBehaviour hall = GameObject.Find("GameObject_Global").GetComponent<MonoBehaviour>();
+        MonoBehaviour hall = (MonoBehaviour)GameObject.Find("GameObject_Global").GetComponent("UICtrlAfterUpgradeLoader");
         return hall != null && Engine.IsStarted(hall);
     }
 }

@@ -68,6 +68,20 @@ public class StartTests : EngineTest
     }
 
     [Fact]
+    public void AfterTheLoaderGoesTheHallsRequestsAreAnswered()
+    {
+        EntryScene.Build();
+        Assert.True(Engine.RunFrames(Program.HallStarted, 5000));
+        Assert.True(Engine.RunFrames(() => GameObject.Find("EntryLoader") == null, 100));
+
+        AssetBundle bullCatch = null;
+        Assert.True(DownloadRequestManager.AcceptRequest(FileMappingStatic.BullCatch_SceneRoot_BullCatch_prefab, FileType.BullCatch, (isSuccess, bundle, parameter) => bullCatch = isSuccess ? bundle : null));
+
+        Assert.True(Engine.RunFrames(() => bullCatch != null, 3000));
+        Assert.NotNull(bullCatch.Load("BullCatch"));
+    }
+
+    [Fact]
     public void InEnglishTheEnglishLocalizationIsLoaded()
     {
         LocalizationManager.curLanguage = LanguageType.E_LanguageType_EN;

@@ -82,6 +82,18 @@ namespace UnityEngine
             return null;
         }
 
+        public Component GetComponent(string type)
+        {
+            foreach (Component component in components)
+            {
+                if (component.GetType().Name == type)
+                {
+                    return component;
+                }
+            }
+            return null;
+        }
+
         /// <summary>
         /// Finds a live, active object by name.
         /// </summary>
