@@ -553,8 +553,14 @@ public class DownloadRequestManager : MonoBehaviour
 					}
 					FileStream fs = new FileStream(localFileFullPath, FileMode.Create, FileAccess.Write);
 					BinaryWriter bw = new BinaryWriter(fs);
-					bw.Write(www.bytes);
-					bw.Close();
+					try
+					{
+						bw.Write(www.bytes);
+					}
+					finally
+					{
+						bw.Close();
+					}
 					bw = null;
 					fs = null;
 					//写入本地的version.xml文件里
@@ -577,6 +583,10 @@ public class DownloadRequestManager : MonoBehaviour
 					GuiTextDebug.Log("写入文件失败，" + e.ToString(), true);
 				}
 			}
+		}
+		if (www != null)
+		{
+			www.Dispose();
 		}
 		yield return 0;
 	}
@@ -738,9 +748,15 @@ public class DownloadRequestManager : MonoBehaviour
 			XmlDocument newXmlDoc = new XmlDocument();
 			newXmlDoc.XmlResolver = null;
 			StreamReader sr = new StreamReader(filePath);
-			newXmlDoc.LoadXml(sr.ReadToEnd());
-			ReadVersionMd5FileToDict(newXmlDoc, localVersionFileInfo);
-			sr.Close();
+			try
+			{
+				newXmlDoc.LoadXml(sr.ReadToEnd());
+				ReadVersionMd5FileToDict(newXmlDoc, localVersionFileInfo);
+			}
+			finally
+			{
+				sr.Close();
+			}
 			sr = null;
 			newXmlDoc = null;
 		}
@@ -770,23 +786,29 @@ public class DownloadRequestManager : MonoBehaviour
 			string Xpath = CommonUtil.ConstructLocalPersistentFileFullPath(BundleStaticDefines.fileVersionPrintXmlName);
 			UTF8Encoding utf8 = new UTF8Encoding(false);
 			XmlTextWriter xmlWriter = new XmlTextWriter(Xpath, utf8); // 用UTF8格式编码
-			xmlWriter.Formatting = Formatting.Indented;
-			xmlWriter.WriteStartDocument();
-			xmlWriter.WriteStartElement("FileVersionPrint");
-			xmlWriter.WriteAttributeString("version", localVersionFileInfo.versionNum);
-			xmlWriter.WriteComment("此文件是自动生成，擅自修改可能无法进入游戏！！！");
-			Dictionary<string, DetailFileInfo>.Enumerator enumerator = localVersionFileInfo.fileMd5Dict.GetEnumerator();
-			while (enumerator.MoveNext())
+			try
 			{
-				xmlWriter.WriteStartElement("File");
-				xmlWriter.WriteAttributeString("path", enumerator.Current.Key);
-				xmlWriter.WriteAttributeString("md5", enumerator.Current.Value.md5String);
-				xmlWriter.WriteAttributeString("size", enumerator.Current.Value.fileSize.ToString());
+				xmlWriter.Formatting = Formatting.Indented;
+				xmlWriter.WriteStartDocument();
+				xmlWriter.WriteStartElement("FileVersionPrint");
+				xmlWriter.WriteAttributeString("version", localVersionFileInfo.versionNum);
+				xmlWriter.WriteComment("此文件是自动生成，擅自修改可能无法进入游戏！！！");
+				Dictionary<string, DetailFileInfo>.Enumerator enumerator = localVersionFileInfo.fileMd5Dict.GetEnumerator();
+				while (enumerator.MoveNext())
+				{
+					xmlWriter.WriteStartElement("File");
+					xmlWriter.WriteAttributeString("path", enumerator.Current.Key);
+					xmlWriter.WriteAttributeString("md5", enumerator.Current.Value.md5String);
+					xmlWriter.WriteAttributeString("size", enumerator.Current.Value.fileSize.ToString());
+					xmlWriter.WriteEndElement();
+				}
 				xmlWriter.WriteEndElement();
+				xmlWriter.Flush();
 			}
-			xmlWriter.WriteEndElement();
-			xmlWriter.Flush();
-			xmlWriter.Close();
+			finally
+			{
+				xmlWriter.Close();
+			}
 			xmlWriter = null;
 		}
 		catch (Exception e)

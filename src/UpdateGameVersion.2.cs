@@ -77,9 +77,15 @@ public class UpdateGameVersion : MonoBehaviour
             XmlDocument localVersionFile = new XmlDocument();
 
             StreamReader streamReader = new StreamReader(localMd5FileFullPath);
-            localVersionFile.LoadXml(streamReader.ReadToEnd());
-            ReadVersionMd5FileToDict(localVersionFile, localVersionFileInfo);
-            streamReader.Close();
+            try
+            {
+                localVersionFile.LoadXml(streamReader.ReadToEnd());
+                ReadVersionMd5FileToDict(localVersionFile, localVersionFileInfo);
+            }
+            finally
+            {
+                streamReader.Close();
+            }
             streamReader = null;
             localVersionFile = null;
         }
@@ -420,9 +426,14 @@ public class UpdateGameVersion : MonoBehaviour
                 {
                     FileStream fs = new FileStream(localFileFullPath, FileMode.Create, FileAccess.Write);
                     BinaryWriter bw = new BinaryWriter(fs);
-                    bw.Write(www.bytes);
-
-                    bw.Close();
+                    try
+                    {
+                        bw.Write(www.bytes);
+                    }
+                    finally
+                    {
+                        bw.Close();
+                    }
                     bw = null;
                     fs = null;
 
@@ -507,23 +518,29 @@ public class UpdateGameVersion : MonoBehaviour
 
             UTF8Encoding uTF8Encoding = new UTF8Encoding(false);
             XmlTextWriter localVersionFileWriter = new XmlTextWriter(localFilePath, uTF8Encoding);
-            localVersionFileWriter.Formatting = Formatting.Indented;
-            localVersionFileWriter.WriteStartDocument();
-            localVersionFileWriter.WriteStartElement("FileVersionPrint");
-            localVersionFileWriter.WriteAttributeString("version", localVersionFileInfo.versionNum);
-            localVersionFileWriter.WriteComment("此文件是自动生成，擅自修改可能无法进入游戏！！！");
-            Dictionary<string, DetailFileInfo>.Enumerator localFileEnumerator = localVersionFileInfo.fileMd5Dict.GetEnumerator();
-            while (localFileEnumerator.MoveNext())
+            try
             {
-                localVersionFileWriter.WriteStartElement("File");
-                localVersionFileWriter.WriteAttributeString("path", localFileEnumerator.Current.Key);
-                localVersionFileWriter.WriteAttributeString("md5", localFileEnumerator.Current.Value.md5String);
-                localVersionFileWriter.WriteAttributeString("size", localFileEnumerator.Current.Value.fileSize.ToString());
+                localVersionFileWriter.Formatting = Formatting.Indented;
+                localVersionFileWriter.WriteStartDocument();
+                localVersionFileWriter.WriteStartElement("FileVersionPrint");
+                localVersionFileWriter.WriteAttributeString("version", localVersionFileInfo.versionNum);
+                localVersionFileWriter.WriteComment("此文件是自动生成，擅自修改可能无法进入游戏！！！");
+                Dictionary<string, DetailFileInfo>.Enumerator localFileEnumerator = localVersionFileInfo.fileMd5Dict.GetEnumerator();
+                while (localFileEnumerator.MoveNext())
+                {
+                    localVersionFileWriter.WriteStartElement("File");
+                    localVersionFileWriter.WriteAttributeString("path", localFileEnumerator.Current.Key);
+                    localVersionFileWriter.WriteAttributeString("md5", localFileEnumerator.Current.Value.md5String);
+                    localVersionFileWriter.WriteAttributeString("size", localFileEnumerator.Current.Value.fileSize.ToString());
+                    localVersionFileWriter.WriteEndElement();
+                }
                 localVersionFileWriter.WriteEndElement();
+                localVersionFileWriter.Flush();
             }
-            localVersionFileWriter.WriteEndElement();
-            localVersionFileWriter.Flush();
-            localVersionFileWriter.Close();
+            finally
+            {
+                localVersionFileWriter.Close();
+            }
             localVersionFileWriter = null;
         }
         catch (Exception e)

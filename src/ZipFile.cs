@@ -22,10 +22,12 @@ public class ZipFile
 			ZipEntry theEntry;
 			while ((theEntry = s.GetNextEntry()) != null)
 			{
-				if (!theEntry.Name.Contains(specifyDirInZip))
+				if (!theEntry.Name.StartsWith(specifyDirInZip, System.StringComparison.Ordinal) || theEntry.Name == specifyDirInZip)
 					continue;
 
 				string theNameInZip = theEntry.Name.Substring(specifyDirInZip.Length, theEntry.Name.Length - specifyDirInZip.Length);
+				if (!Path.GetFullPath(destDir + "/" + theNameInZip).StartsWith(Path.GetFullPath(destDir + "/"), System.StringComparison.Ordinal))
+					continue;
 				string directoryName = Path.GetDirectoryName(theNameInZip);
 				string fileName = Path.GetFileName(theNameInZip);
 

@@ -30,7 +30,8 @@ public class HelperTests : EngineTest
     public void UnZipFileExtractsOnlyTheNamedFolder()
     {
         File.WriteAllBytes(tempDir + "app.apk", Zip("assets/bin/Data/Resource/FileVersionPrint.xml", "print",
-            "assets/bin/Data/Resource/Xml/80000.unity3d", "bundle", "assets/bin/Data/other.txt", "other"));
+            "assets/bin/Data/Resource/Xml/80000.unity3d", "bundle", "assets/bin/Data/other.txt", "other",
+            "assets/bin/Data/Resource/", "", "lib/assets/bin/Data/Resource/x.txt", "outside the folder"));
 
         ZipFile.UnZipFile(tempDir + "app.apk", tempDir + "out", "assets/bin/Data/Resource/");
 

@@ -227,5 +227,13 @@ namespace UnityEngine
                 return bundle;
             }
         }
+
+        /// <summary>
+        /// Lets go of the downloaded bytes; a bundle already read from them stays.
+        /// </summary>
+        public void Dispose()
+        {
+            data = new byte[0];
+        }
     }
 }
