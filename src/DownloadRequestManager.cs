@@ -287,8 +287,8 @@ public class DownloadRequestManager : MonoBehaviour
 
 		//合并在同一个下载中的相同资源以及等待下载中的资源
 		//pendingDownloadInfoQueue扫描【
-		int peddingCounter = pendingDownloadInfoQueue.Count;
-		for (int counter = 0; counter < peddingCounter; counter++)
+		int pendingCounter = pendingDownloadInfoQueue.Count;
+		for (int counter = 0; counter < pendingCounter; counter++)
 		{
 			DownloadInfo oneDownloadInfo = pendingDownloadInfoQueue[counter];
 			if (oneDownloadInfo != null && CommonUtil.IsStringEqual(oneDownloadInfo.bundleName, downloadInfo.bundleName))
@@ -783,9 +783,9 @@ public class DownloadRequestManager : MonoBehaviour
 		//次文件在加载该文件时更改
 		try
 		{
-			string Xpath = CommonUtil.ConstructLocalPersistentFileFullPath(BundleStaticDefines.fileVersionPrintXmlName);
+			string localFilePath = CommonUtil.ConstructLocalPersistentFileFullPath(BundleStaticDefines.fileVersionPrintXmlName);
 			UTF8Encoding utf8 = new UTF8Encoding(false);
-			XmlTextWriter xmlWriter = new XmlTextWriter(Xpath, utf8); // 用UTF8格式编码
+			XmlTextWriter xmlWriter = new XmlTextWriter(localFilePath, utf8); // 用UTF8格式编码
 			try
 			{
 				xmlWriter.Formatting = Formatting.Indented;

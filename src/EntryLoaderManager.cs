@@ -110,28 +110,28 @@ public class EntryLoaderManager : MonoBehaviour
             LocalizationManager.Instance.LoadAllLocalizationInfo(bundle);
 
             //Then Load Hall Dll;
-            DownloadRequestManager.AcceptRequest(FileMappingStatic.Dll_HallDll_bytes,FileType.Dll,new DelegateDownloadCallBack(DownloadCallBack_LoadHallDall));
+            DownloadRequestManager.AcceptRequest(FileMappingStatic.Dll_HallDll_bytes,FileType.Dll,new DelegateDownloadCallBack(DownloadCallBack_LoadHallDll));
         }
     }
 
-    void DownloadCallBack_LoadHallDall(bool isSuccess,AssetBundle bundle,object callBackParameter)
+    void DownloadCallBack_LoadHallDll(bool isSuccess,AssetBundle bundle,object callBackParameter)
     {
 		if(isSuccess)
         {
             string resName = (string)callBackParameter;
-            Debug.Log("DownloadCallBack_LoadHallDall,resName=" + resName);
+            Debug.Log("DownloadCallBack_LoadHallDll,resName=" + resName);
 			
 			//处理解密
 			TextAsset ta = bundle.Load(resName) as TextAsset;
-			byte[] byte_slj = new byte[ta.bytes.Length];
-			Buffer.BlockCopy(ta.bytes,0,byte_slj,0,byte_slj.Length );
-			for(int i = 0; i< byte_slj.Length; i ++)
+			byte[] dllBytes = new byte[ta.bytes.Length];
+			Buffer.BlockCopy(ta.bytes,0,dllBytes,0,dllBytes.Length );
+			for(int i = 0; i< dllBytes.Length; i ++)
 			{
-				char tt = (char)byte_slj[i];
-				byte_slj[i] = (byte)EntryLoaderManager.Decrypt(tt);
+				char tt = (char)dllBytes[i];
+				dllBytes[i] = (byte)EntryLoaderManager.Decrypt(tt);
 			}
 
-			System.Reflection.Assembly assembly = System.Reflection.Assembly.Load(byte_slj);
+			System.Reflection.Assembly assembly = System.Reflection.Assembly.Load(dllBytes);
             System.Type type = assembly.GetType("UICtrlAfterUpgradeLoader");
 			GuiTextDebug.Log(type.Name,true);
             GameObject gameObject = GameObject.Find("GameObject_Global");

@@ -307,10 +307,10 @@ public class FileMapping
             return item != null ? item.fileId : 0;
         }
 
-        public  string GetMapFileName(int skillFileId,FileType fileType)
+        public  string GetMapFileName(int fileId,FileType fileType)
         {
            
-            FileMapItem item =GetFileMapItem(skillFileId,fileType);
+            FileMapItem item =GetFileMapItem(fileId,fileType);
             if (item != null)
             {
                 // NoneBundled names are returned even when Exist is not 1. Other types need Exist

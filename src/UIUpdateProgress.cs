@@ -9,7 +9,7 @@ public class UIUpdateProgress : MonoBehaviour {
     public UISlider sliderCurFileProgress;
     public UISlider sliderTotalFileProgress;
     
-    private bool enbleShow;
+    private bool enableShow;
 
     void Start()
     {
@@ -25,7 +25,7 @@ public class UIUpdateProgress : MonoBehaviour {
     /// </summary>
     public void EnabelShow(bool isEnable)
     {
-        enbleShow = isEnable;
+        enableShow = isEnable;
         if (isEnable)
         {
             if (labelCurFileProgress != null)
@@ -52,7 +52,7 @@ public class UIUpdateProgress : MonoBehaviour {
         else
         {
             // The panel is moved 10000 units along x to hide it. Update still runs, but it returns
-            // early because enbleShow is false.
+            // early because enableShow is false.
             transform.localPosition = new Vector3(10000, 0, 0);
         }
     }
@@ -65,7 +65,7 @@ public class UIUpdateProgress : MonoBehaviour {
     void Update()
     {
         // Progress is only polled while the panel is shown.
-        if (!enbleShow)
+        if (!enableShow)
         {
             return;
         }

@@ -26,7 +26,7 @@ public class UpdateGameVersion : MonoBehaviour
 
 
     List<string> toUpdateFileList = new List<string>(50);
-    List<string> toDelteFileList = new List<string>(50);
+    List<string> toDeleteFileList = new List<string>(50);
 
     string contentOfServerFileVersionPrint = string.Empty;
     string resHttpServerUrl = string.Empty;
@@ -194,7 +194,7 @@ public class UpdateGameVersion : MonoBehaviour
     void DifferentiateLocalWithRemote(Dictionary<string, DetailFileInfo> localDict, Dictionary<string, DetailFileInfo> remoteDict)
     {
         toUpdateFileList.Clear();
-        toDelteFileList.Clear();
+        toDeleteFileList.Clear();
 
         //local有  而server没有
         Dictionary<string, DetailFileInfo>.Enumerator localFileEnumerator = localDict.GetEnumerator();
@@ -202,7 +202,7 @@ public class UpdateGameVersion : MonoBehaviour
         while (localFileEnumerator.MoveNext())
         {
             if (!remoteDict.ContainsKey(localFileEnumerator.Current.Key))
-                toDelteFileList.Add(localFileEnumerator.Current.Key);
+                toDeleteFileList.Add(localFileEnumerator.Current.Key);
         }
 
         //server有 而client没有或者MD5发生了变化
@@ -248,13 +248,13 @@ public class UpdateGameVersion : MonoBehaviour
         }
 
         GuiTextDebug.Log("更新文件数 " + toUpdateFileList.Count.ToString(), true);
-        GuiTextDebug.Log("删除文件数 " + toDelteFileList.Count.ToString(), true);
+        GuiTextDebug.Log("删除文件数 " + toDeleteFileList.Count.ToString(), true);
 
         // 初始化网络资源总个数
         totalDownloadNum = toUpdateFileList.Count;
 
         //需要删除local中的哪些文件
-        if (toDelteFileList.Count > 0)
+        if (toDeleteFileList.Count > 0)
             ExecuteDelete();
 
         //需要更新local中的哪些文件
@@ -272,14 +272,14 @@ public class UpdateGameVersion : MonoBehaviour
     {
         try
         {
-            for (int i = 0; i < toDelteFileList.Count; i++)
+            for (int i = 0; i < toDeleteFileList.Count; i++)
             {
-                localVersionFileInfo.fileMd5Dict.Remove(toDelteFileList[i]);
-                if (!IsContainedRelativePath(toDelteFileList[i]))
+                localVersionFileInfo.fileMd5Dict.Remove(toDeleteFileList[i]);
+                if (!IsContainedRelativePath(toDeleteFileList[i]))
                 {
                     continue;
                 }
-                string deleteFileFullPath = CommonUtil.ConstructLocalPersistentFileFullPath(toDelteFileList[i].Replace('\\','/'));
+                string deleteFileFullPath = CommonUtil.ConstructLocalPersistentFileFullPath(toDeleteFileList[i].Replace('\\','/'));
                 if (File.Exists(deleteFileFullPath))
                 {
                     File.Delete(deleteFileFullPath);
@@ -516,8 +516,8 @@ public class UpdateGameVersion : MonoBehaviour
         {
             string localFilePath = CommonUtil.ConstructLocalPersistentFileFullPath(BundleStaticDefines.fileVersionPrintXmlName);
 
-            UTF8Encoding uTF8Encoding = new UTF8Encoding(false);
-            XmlTextWriter localVersionFileWriter = new XmlTextWriter(localFilePath, uTF8Encoding);
+            UTF8Encoding utf8Encoding = new UTF8Encoding(false);
+            XmlTextWriter localVersionFileWriter = new XmlTextWriter(localFilePath, utf8Encoding);
             try
             {
                 localVersionFileWriter.Formatting = Formatting.Indented;
@@ -553,9 +553,9 @@ public class UpdateGameVersion : MonoBehaviour
 
     void AddAttributeForXmlNode(XmlDocument xmlDoc, XmlNode node, string attributeName, string attributeValue)
     {
-        XmlAttribute xmlelAttribute = xmlDoc.CreateAttribute(attributeName);
-        xmlelAttribute.Value = attributeValue;
-        node.Attributes.Append(xmlelAttribute);
+        XmlAttribute xmlAttribute = xmlDoc.CreateAttribute(attributeName);
+        xmlAttribute.Value = attributeValue;
+        node.Attributes.Append(xmlAttribute);
     }
 
     protected string ByteArrayToHexStringLowerCase(byte[] values)
