@@ -127,8 +127,7 @@ public class EntryLoaderManager : MonoBehaviour
 			Buffer.BlockCopy(ta.bytes,0,dllBytes,0,dllBytes.Length );
 			for(int i = 0; i< dllBytes.Length; i ++)
 			{
-				char tt = (char)dllBytes[i];
-				dllBytes[i] = (byte)EntryLoaderManager.Decrypt(tt);
+				dllBytes[i] = (byte)Decrypt((char)dllBytes[i]);
 			}
 
 			System.Reflection.Assembly assembly = System.Reflection.Assembly.Load(dllBytes);

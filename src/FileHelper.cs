@@ -75,6 +75,7 @@ public class FileHelper
         {
             return (filePath.Substring(loc + 1));
         }
+        else
         {
             return "error path";
         }

@@ -68,9 +68,7 @@ public class FileMapItem
         /// </summary>
         private string GetStringWithNoSpace(string raw)
         {
-            string res = string.Empty;
-
-            res = raw.TrimStart();
+            string res = raw.TrimStart();
 
             if (res.Length != raw.Length)
             {

@@ -118,12 +118,8 @@ public class UpdateGameVersion : MonoBehaviour
         else
         {
             GuiTextDebug.Log("==>[Download Success] DownloadVersionMd5FileInApk", true);
-            XmlDocument xd = new XmlDocument();
-
             //本地安装目录的打印
             localInstallPrintContent = www.text;
-
-            xd = null;
 
             ZipFile.UnZipFile(CommonUtil.dataPath, CommonUtil.persistentDataPath, "assets/bin/Data/Resource/");
             StartCoroutine(DownloadServerVersionMd5File());
@@ -345,7 +341,7 @@ public class UpdateGameVersion : MonoBehaviour
         }
         else
         {
-            return (float)(alreadyDownloadBytes + curDownloadSize * www.progress) / totalDownloadBytes;
+            return (alreadyDownloadBytes + curDownloadSize * www.progress) / totalDownloadBytes;
         }
     }
 
