@@ -237,7 +237,7 @@ public class DownloadRequestManager : MonoBehaviour
 		{
 			return false;
 		}
-		DownloadInfo downloadInfo = new DownloadInfo(fileId, fileType, 1, callback, mapFileName);
+		DownloadInfo downloadInfo = new DownloadInfo(fileId, fileType, (int)LoadingPriority.LoadingPriority_normal, callback, mapFileName);
 		Instance.AcceptRequest(downloadInfo);
 		return true;
 	}

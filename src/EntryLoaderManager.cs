@@ -76,7 +76,7 @@ public class EntryLoaderManager : MonoBehaviour
         // 自动更新界面后，显示出登录UI界面
         objLoginRoot.SetActive(true);
 
-        DownloadInfo downloadInfo = new DownloadInfo(BundleStaticDefines.fileMappingFileId, BundleStaticDefines.normalXmlBundleName,FileType.Xml,-10,
+        DownloadInfo downloadInfo = new DownloadInfo(BundleStaticDefines.fileMappingFileId, BundleStaticDefines.normalXmlBundleName,FileType.Xml,(int)LoadingPriority.LoadingPriority_highestShare,
                                                         new DelegateDownloadCallBack(DownloadCallBack_LoadFileMapping),BundleStaticDefines.fileMappingFileName);
         DownloadRequestManager.Instance.AcceptRequest(downloadInfo);
     }
