@@ -1,5 +1,3 @@
-using System.Xml.Serialization;
-using System.Xml.Schema;
 using UnityEngine;
 
 /// <summary>

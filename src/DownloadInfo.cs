@@ -1,11 +1,7 @@
 using UnityEngine;
- 
-
 using System.IO;
- 
 
- 
- public class DownloadInfo { 
+public class DownloadInfo { 
 
 
 	public int fileId;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using System.Xml;
-using ICSharpCode.SharpZipLib.Zip;
 using System;
 using System.Runtime.InteropServices;
 public class EntryLoaderManager : MonoBehaviour

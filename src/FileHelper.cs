@@ -1,6 +1,5 @@
 using System.IO;
 using System;
-using System.IO.Compression;
 
 public class FileHelper
 {

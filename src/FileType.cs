@@ -1,5 +1,3 @@
-#define RecordLog
-
 using UnityEngine;
 
 /// <summary>

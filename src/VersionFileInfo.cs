@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ICSharpCode.SharpZipLib.Zip;
 
 public class DetailFileInfo
 {
